@@ -59,8 +59,14 @@ namespace Stubs
             return window;
         }
 
+        public bool IsOpen(string path)
+        {
+            return windows.ContainsKey(Path.GetFullPath(path));
+        }
+
         public void Close(string path)
         {
+            path = Path.GetFullPath(path);
             Window window = windows[path];
             windows.Remove(path);
             if (string.Equals(ActiveFile, path, StringComparison.OrdinalIgnoreCase))
@@ -72,7 +78,7 @@ namespace Stubs
 
         public void OpenSolution()
         {
-            foreach (IVsSolutionEvents sink in new List<IVsSolutionEvents>(sinks.Values))
+            foreach (IVsSolutionEvents sink in sinks.Values)
             {
                 sink.OnAfterOpenSolution(null, 0);
             }
@@ -80,7 +86,7 @@ namespace Stubs
 
         public void CloseSolution()
         {
-            foreach (IVsSolutionEvents sink in new List<IVsSolutionEvents>(sinks.Values))
+            foreach (IVsSolutionEvents sink in sinks.Values)
             {
                 sink.OnAfterCloseSolution(null);
             }

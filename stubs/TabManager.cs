@@ -17,12 +17,13 @@ namespace Stubs
         public event TabExtensionCreatedEventHandler TabExtensionCreated;
         public event TabExtensionDestroyedEventHandler TabExtensionDestroyed;
 
+        private readonly Ide ide;
         private readonly string settingsDirectory;
         private readonly List<Tab> tabs = new List<Tab>();
-        private readonly Dictionary<Window, string> paths = new Dictionary<Window, string>();
 
-        public TabManager(Ide ide, string settingsDirectory_)
+        public TabManager(Ide ide_, string settingsDirectory_)
         {
+            ide = ide_;
             settingsDirectory = settingsDirectory_;
             ide.Opened += OnOpened;
             ide.Activated += w => FindTab(w).TabExtensions.ForEach(x => x.IsExtensionActive = x.Window == w);
@@ -38,12 +39,11 @@ namespace Stubs
         {
             string key = ((FileTabItem)tabItem).Key;
             return Directory.GetFiles(Path.GetDirectoryName(key))
-                .Where(f => SameKey(f, key) && !paths.Values.Contains(f, StringComparer.OrdinalIgnoreCase));
+                .Where(f => SameKey(f, key) && !ide.IsOpen(f));
         }
 
         private void OnOpened(Window window, string path, bool preview)
         {
-            paths[window] = path;
             Tab tab = tabs.Find(t => SameKey(path, ((FileTabItem)t.TabItem).Key));
             bool isNew = tab == null;
             if (isNew)
@@ -66,7 +66,6 @@ namespace Stubs
             Tab tab = FindTab(window);
             TabExtension extension = tab.TabExtensions.Find(x => x.Window == window);
             tab.TabExtensions.Remove(extension);
-            paths.Remove(window);
             if (tab.TabExtensions.Count == 0)
             {
                 tabs.Remove(tab);
